@@ -47,7 +47,7 @@ public static class Program
                 else { slider.GetComponent<Slider>().value = Number(words[2]); Frames(1); }
                 return;
             case "show":
-                if (words.Length > 1) Show(words[1], output);
+                if (words.Length > 1) Show(string.Join(" ", words.Skip(1)), output);
                 else foreach (var go in Engine.SceneObjects().Where(g => g.activeInHierarchy))
                     {
                         if (go.GetComponent<Text>() != null) output.WriteLine(go.name + ": " + go.GetComponent<Text>().text);
@@ -91,6 +91,7 @@ public static class Program
             if (c is Camera cam) output.WriteLine("  Camera fieldOfView " + cam.fieldOfView + " farClipPlane " + cam.farClipPlane);
             if (c is Slider s) output.WriteLine("  Slider value " + s.value.ToString("0.###", CultureInfo.InvariantCulture));
             if (c is Rigidbody r) output.WriteLine("  Rigidbody velocity " + r.velocity + (r.isKinematic ? " kinematic" : ""));
+            if (c is Car car) output.WriteLine("  Car Speed " + car.Speed.ToString("F0") + " gear " + car.gear + " rpm " + car.rpm.ToString("F0") + " drift angle " + car.drift_angle.ToString("F0") + (car.AutoGearBox ? " auto" : " manual"));
         }
     }
 }

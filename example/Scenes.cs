@@ -7,6 +7,8 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.RegisterScene("menu", Menu);
+        foreach (var track in Tracks) Engine.RegisterScene(track, Track);
+        Engine.RegisterScene("garage", Garage);
     }
 
     public static GameObject Obj(string name, Transform parent, Vector3 position = default(Vector3))

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -15,6 +16,7 @@ public static class Play
         if (newGame) PlayerPrefs.DeleteAll();
         Application.platform = RuntimePlatform.WindowsEditor;
         UnityEngine.Random.InitState(7);
+        typeof(IAP).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         return Capture(() => { Engine.LoadScene(scene); Program.Frames(30); });
     }
 

@@ -58,7 +58,7 @@ namespace UnityEngine.Purchasing
 
     public class Product
     {
-        internal Product(ProductDefinition definition, bool availableToPurchase)
+        public Product(ProductDefinition definition, bool availableToPurchase)
         {
             this.definition = definition;
             this.availableToPurchase = availableToPurchase;
@@ -75,8 +75,6 @@ namespace UnityEngine.Purchasing
         internal ProductCollection(Product[] products) { this.products = products; }
 
         public Product[] all { get { return (Product[])products.Clone(); } }
-
-        /// <summary>The product with this id, or null.</summary>
         public Product WithID(string id)
         {
             foreach (Product p in products)
@@ -87,7 +85,7 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
+        public PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
 
         public Product purchasedProduct { get; }
     }
@@ -111,16 +109,9 @@ namespace UnityEngine.Purchasing
         {
             return new ConfigurationBuilder();
         }
-
-        /// <summary>The product definitions added so far.</summary>
         public IReadOnlyList<ProductDefinition> products { get { return definitions.AsReadOnly(); } }
-
-        /// <summary>Adds a product (a second one with the same id is ignored).</summary>
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            if (id == null) throw new ArgumentNullException(nameof(id));
-            foreach (ProductDefinition d in definitions)
-                if (string.Equals(d.id, id, StringComparison.Ordinal)) return this;
             definitions.Add(new ProductDefinition(id, id, type));
             return this;
         }
@@ -128,19 +119,10 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        /// <summary>
-        /// Test switch: when true, InitiatePurchase answers as paid (listener.ProcessPurchase).
-        /// Only tests set it; nothing in the game or the example does. Off by default: purchases
-        /// answer unpaid (listener.OnPurchaseFailed with PaymentDeclined).
-        /// </summary>
+        // Only a test's own call sets it: then purchases are paid (ProcessPurchase); otherwise they answer unpaid.
         public static bool TestPaymentsAccepted;
-
-        /// <summary>Answers listener.OnInitialized at once, with the builder's products all available.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            if (listener == null) throw new ArgumentNullException(nameof(listener));
-            if (builder == null) throw new ArgumentNullException(nameof(builder));
-
             var found = new List<Product>();
             foreach (ProductDefinition d in builder.products) found.Add(new Product(d, true));
             listener.OnInitialized(new StoreController(listener, new ProductCollection(found.ToArray())),
@@ -161,10 +143,7 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                if (product == null) throw new ArgumentNullException(nameof(product));
-                if (!product.availableToPurchase || products.WithID(product.definition.id) != product)
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-                else if (TestPaymentsAccepted)
+                if (TestPaymentsAccepted)
                     listener.ProcessPurchase(new PurchaseEventArgs(product));
                 else
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
@@ -187,7 +166,7 @@ namespace UnityEngine.Purchasing
             // Nothing was ever paid, so there is nothing to restore: report success, send no ProcessPurchase.
             public void RestoreTransactions(Action<bool> callback)
             {
-                if (callback != null) callback(true);
+                callback(true);
             }
         }
     }
