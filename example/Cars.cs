@@ -125,6 +125,7 @@ public static class Cars
         car.Turbo = turbo;
         car.turbo_bar = turbo ? 1.5f : 0f;
         car.DriveTrain = 1f;
+        car.AutoGearBox = true;
         car.gears = new[] { 3.2f, 2.1f, 1.5f, 1.15f, 0.95f, 0.8f };
         car.liveries = new[] { new Texture2D("Livery1"), new Texture2D("Livery2") };
         car.Engines = Engines;

@@ -13,12 +13,13 @@ public static partial class Scenes
         var ground = Obj("Ground", null, new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>();
         ground.size = new Vector3(2000, 1, 2000);
 
-        var car = Object.Instantiate(Cars.Prefabs()[PlayerPrefs.GetInt("Car")], new Vector3(0, 0, 0), Quaternion.identity);
+        var car = Object.Instantiate(Cars.Prefabs()[PlayerPrefs.GetInt("Car")], Vector3.zero, Quaternion.identity);
         car.tag = "Player";
 
         var cam = MainCamera(new Vector3(0, 2.4f, -6.4f));
         var manager = cam.AddComponent<CamManager>();
         manager.cam_script = cam.AddComponent<CAM>();
+        cam.GetComponent<Camera>().fieldOfView = manager.FieldOfViewTarget;
         var graphics = cam.AddComponent<GraphicSettings>();
         graphics.antialiasing = cam.AddComponent<Antialiasing>();
         graphics.tone = cam.AddComponent<Tonemapping>();

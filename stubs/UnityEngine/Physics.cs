@@ -40,10 +40,23 @@ namespace UnityEngine
             var turn = Quaternion.AngleAxis(body.angularVelocity.y * Mathf.Rad2Deg * dt, Vector3.up);
             t.rotation = turn * rotation;
             t.position = com + turn * (position - com) + body.velocity * dt;
+            Vector3 moved = t.position;
+            Quaternion turned = t.rotation;
             if (Touch(body, colliders, now))
             {
-                t.position = position;
-                t.rotation = rotation;
+                // It stops where it meets the box: the furthest part of its step that stays clear, found by halving.
+                var solids = colliders.OfType<BoxCollider>().Where(b => !b.isTrigger).ToList();
+                float clear = 0f, blocked = 1f;
+                for (int i = 0; i < 10; i++)
+                {
+                    float part = (clear + blocked) / 2f;
+                    t.position = Vector3.Lerp(position, moved, part);
+                    t.rotation = Quaternion.Slerp(rotation, turned, part);
+                    if (solids.Any(own => Owns(body, own) && solids.Any(b => !Owns(body, b) && Overlap(own, b)))) blocked = part;
+                    else clear = part;
+                }
+                t.position = Vector3.Lerp(position, moved, clear);
+                t.rotation = Quaternion.Slerp(rotation, turned, clear);
                 body.velocity = Vector3.zero;
                 body.angularVelocity = Vector3.zero;
             }
@@ -69,10 +82,12 @@ namespace UnityEngine
             float grip = Grip * body.mass * 9.81f * share * dt;
             float sideGrip = wheel.sidewaysFriction.stiffness * grip, forwardGrip = wheel.forwardFriction.stiffness * grip;
             float drive = wheel.motorTorque / wheel.radius * dt, brake = wheel.brakeTorque / wheel.radius * dt;
-            float wanted = drive - Mathf.Clamp(drive + along * PointMass(body, r, heading) * share, -brake, brake);
+            float mass = PointMass(body, r, heading) * share;
+            float wanted = drive - Mathf.Clamp(drive + along * mass, -brake, brake);
             float pushAlong = Mathf.Clamp(wanted, -forwardGrip, forwardGrip);
             float pushAcross = Mathf.Clamp(-across * PointMass(body, r, side) * share, -sideGrip, sideGrip);
-            wheel.hit.forwardSlip = Mathf.Clamp((wanted - pushAlong) / Mathf.Max(forwardGrip, 1e-4f), -1f, 1f);
+            // Slips as shares of its rolling speed: the speed that its grip could not pass on (it spins or locks), and across.
+            wheel.hit.forwardSlip = (wanted - pushAlong) / mass / Mathf.Max(Mathf.Abs(along), 1f);
             wheel.hit.sidewaysSlip = across / Mathf.Max(Mathf.Abs(along), 1f);
             return (heading * pushAlong + side * pushAcross, r);
         }
