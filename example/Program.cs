@@ -31,6 +31,7 @@ public static class Program
         switch (words[0])
         {
             case "wait": Frames(Count(words, 1)); return;
+            case "online": PhotonNetwork.JoinRoom(); return;
             case "key":
                 Input.Hold(words[1].Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)));
                 Frames(Count(words, 2));

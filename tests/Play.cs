@@ -15,6 +15,7 @@ public static class Play
         Engine.Reset();
         if (newGame) PlayerPrefs.DeleteAll();
         Application.platform = RuntimePlatform.WindowsEditor;
+        PhotonNetwork.connected = false;
         UnityEngine.Random.InitState(7);
         typeof(IAP).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         return Capture(() => { Engine.LoadScene(scene); Program.Frames(30); });

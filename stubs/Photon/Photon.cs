@@ -1,5 +1,6 @@
 // Stand-in for Photon PUN (a game's server, not rebuilt): a room in this process, offline until the host joins it.
 using System;
+using System.Collections;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -35,19 +36,23 @@ public class PhotonView : MonoBehaviour
     public int viewID;
     public bool isMine = true;
 
-    // The other player's copy of a view has started: that player is in the room.
-    void Start()
+    // The other player's copy of a view: that player joins the room a moment after the track starts.
+    IEnumerator Start()
     {
-        if (PhotonNetwork.connected && !isMine) PhotonNetwork.PlayerJoined(PhotonNetwork.otherPlayer);
+        if (PhotonNetwork.connected && !isMine)
+        {
+            yield return new WaitForSeconds(0.5f);
+            PhotonNetwork.PlayerJoined(PhotonNetwork.otherPlayer);
+        }
     }
 
-    // Calls the [PunRPC] method of that name on the other views of this view in the room.
+    // Calls the [PunRPC] method of that name on the other views of this view in the room (a view is there once it has started).
     public void RPC(string methodName, PhotonTargets target, params object[] parameters) { Call(methodName, parameters); }
     public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters) { Call(methodName, parameters); }
 
     void Call(string methodName, object[] parameters)
     {
-        foreach (var view in FindObjectsOfType<PhotonView>().Where(v => v != this && v.viewID == viewID))
+        foreach (var view in FindObjectsOfType<PhotonView>().Where(v => v != this && v.viewID == viewID && v.started))
             foreach (var behaviour in view.gameObject.GetComponents<MonoBehaviour>())
             {
                 var method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);

@@ -86,7 +86,10 @@ namespace UnityEngine
     public class Canvas : Behaviour { }
     public class CanvasGroup : Behaviour
     {
-        public float alpha = 1f;
+        [SerializeField] float m_Alpha = 1f;
+
+        // Kept between 0 and 1, as in Unity.
+        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
     }
 }
 

@@ -372,6 +372,7 @@ public class Car : MonoBehaviour
 
     public void SetRim(int rim)
     {
+        current_rims = rim;
         for (int i = 0; i < FLWheel.transform.Find("WHEEL/Rims").childCount - 1; i++)
         {
             if (i == rim)
@@ -446,6 +447,7 @@ public class Car : MonoBehaviour
 
     public void SetDrop(float v)
     {
+        curent_drop = v;
         FL.suspensionDistance = 0.21f + v; FR.suspensionDistance = 0.21f + v;
         RL.suspensionDistance = 0.21f + v; RR.suspensionDistance = 0.21f + v;
     }
@@ -528,6 +530,7 @@ public class Car : MonoBehaviour
     }
     public void SetExhaust(int id)
     {
+        current_exhaust = id;
         for (int i = 0; i < Exhaust.childCount; i++)
         {
             if (id == i)
