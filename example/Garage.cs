@@ -8,9 +8,7 @@ public static partial class Scenes
     {
         MainCamera(new Vector3(0, 2, -7));
 
-        var canvas = Ui("Canvas", null);
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<CanvasScaler>();
+        var canvas = MenuCanvas();
         var menu = canvas.AddComponent<Menu>();
         var c = canvas.transform;
 

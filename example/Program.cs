@@ -42,6 +42,11 @@ public static class Program
                 Frames(Count(words, 3));
                 Input.Drag(false, Vector2.zero);
                 return;
+            case "scroll":
+                Input.Scroll(Number(words[1]));
+                Frames(Count(words, 2));
+                Input.Scroll(0f);
+                return;
             case "slide":
                 var slider = Named(words[1]);
                 if (slider == null || slider.GetComponent<Slider>() == null) output.WriteLine("no slider " + words[1]);
@@ -92,7 +97,7 @@ public static class Program
             if (c is Camera cam) output.WriteLine("  Camera fieldOfView " + cam.fieldOfView + " farClipPlane " + cam.farClipPlane);
             if (c is Slider s) output.WriteLine("  Slider value " + s.value.ToString("0.###", CultureInfo.InvariantCulture));
             if (c is Rigidbody r) output.WriteLine("  Rigidbody velocity " + r.velocity + (r.isKinematic ? " kinematic" : ""));
-            if (c is Car car) output.WriteLine("  Car Speed " + car.Speed.ToString("F0") + " gear " + car.gear + " rpm " + car.rpm.ToString("F0") + " drift angle " + car.drift_angle.ToString("F0") + (car.AutoGearBox ? " auto" : " manual"));
+            if (c is Car car) output.WriteLine("  Car Speed " + car.Speed.ToString("F0") + " gear " + car.gear + " rpm " + car.rpm.ToString("F0") + " drift angle " + car.drift_angle.ToString("F0") + (car.AutoGearBox ? " auto" : " manual") + (car.Recording ? " recording" : ""));
         }
     }
 }

@@ -76,6 +76,14 @@ public static partial class Scenes
         return target;
     }
 
+    static GameObject MenuCanvas()
+    {
+        var canvas = Ui("Canvas", null);
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<CanvasScaler>();
+        return canvas;
+    }
+
     static GameObject MainCamera(Vector3 position)
     {
         var cam = Obj("Main Camera", null, position);
@@ -98,9 +106,7 @@ public static partial class Scenes
         var camTargets = Obj("CamTargets", null).transform;
         MainCamera(new Vector3(0, 2, -7));
 
-        var canvas = Ui("Canvas", null);
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<CanvasScaler>();
+        var canvas = MenuCanvas();
         var menu = canvas.AddComponent<MenuNew>();
         var c = canvas.transform;
 

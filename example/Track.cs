@@ -80,9 +80,9 @@ public static partial class Scenes
         Engine.Asset(cash);
         var items = Obj("CityItems", null).AddComponent<CityItems>();
         items.items = new[] { cash };
-        for (int i = 0; i < 16; i++) Obj("Point" + i, items.transform, new Vector3(0, 1, 70 + i * 5));
+        for (int i = 0; i < 16; i++) Obj("Point" + i, items.transform, new Vector3(0, 1, 100 + i * 5));
         Sound("notification_fx", null, "Notification");
-        var container = Obj("Container", null, new Vector3(0, 1.3f, 170));
+        var container = Obj("Container", null, new Vector3(0, 1.3f, 200));
         container.tag = "Metallic";
         container.AddComponent<BoxCollider>().size = new Vector3(12, 2.6f, 2.4f);
 
@@ -93,7 +93,7 @@ public static partial class Scenes
         move.AddComponent<Camera>();
         move.AddComponent<Camera_Move>();
 
-        // The recorded drift: a circle to the left, nose in and countersteering, that the ghost car drives round.
+        // The recorded drift: a circle to the left, the nose 25 degrees in, that the ghost car drives round.
         var line = Obj("Recorded_Drift", null).AddComponent<Recorded_Drift>();
         int points = 120;
         line.position_history = new Vector3[points];
@@ -104,9 +104,9 @@ public static partial class Scenes
         {
             float a = 2f * Mathf.PI * i / points;
             line.position_history[i] = new Vector3(-60, 0, 80) + new Vector3(Mathf.Cos(a), 0, Mathf.Sin(a)) * 30f;
-            line.rotation_history[i] = Quaternion.Euler(0, -a * Mathf.Rad2Deg - 30f, 0);
-            line.throttle_history[i] = 0.8f + 0.2f * Mathf.Sin(a * 3f);
-            line.steering_history[i] = 0.6f + 0.3f * Mathf.Cos(a * 2f);
+            line.rotation_history[i] = Quaternion.Euler(0, -a * Mathf.Rad2Deg - 25f, 0);
+            line.throttle_history[i] = 0.3f + 0.1f * Mathf.Sin(a);
+            line.steering_history[i] = -0.15f + 0.15f * Mathf.Cos(a);
         }
         var ghost = Object.Instantiate(Cars.Prefabs()[0], line.position_history[0], line.rotation_history[0]);
         ghost.name = "Ghost";

@@ -20,7 +20,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         }
     }
 
-    /// <summary>An int kept XOR-masked with its own random key.</summary>
+    // An int kept XOR-masked with its own random key.
     [Serializable]
     public struct ObscuredInt : IEquatable<ObscuredInt>
     {
@@ -46,7 +46,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override int GetHashCode() { return Value.GetHashCode(); }
     }
 
-    /// <summary>A bool kept XOR-masked with its own random key.</summary>
+    // A bool kept XOR-masked with its own random key.
     [Serializable]
     public struct ObscuredBool : IEquatable<ObscuredBool>
     {
@@ -71,7 +71,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override int GetHashCode() { return Value.GetHashCode(); }
     }
 
-    /// <summary>A string kept with every char XOR-masked with its own random key.</summary>
+    // A string kept with every char XOR-masked with its own random key.
     [Serializable]
     public struct ObscuredString : IEquatable<ObscuredString>
     {
@@ -105,10 +105,8 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override int GetHashCode() { string v = Value; return v == null ? 0 : v.GetHashCode(); }
     }
 
-    /// <summary>
-    /// Ints saved in UnityEngine.PlayerPrefs masked: under a derived key, as a string that is the
-    /// value's bytes XORed with a fixed project key and base64-encoded.
-    /// </summary>
+    // Ints saved in UnityEngine.PlayerPrefs masked: under a derived key, as a string that is the
+    // value's bytes XORed with a fixed project key and base64-encoded.
     public static class ObscuredPrefs
     {
         private static readonly byte[] ProjectKey = Encoding.UTF8.GetBytes("DriftRacing.ObscuredPrefs");
@@ -125,7 +123,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return "ob_" + Convert.ToBase64String(Mask(Encoding.UTF8.GetBytes(key ?? string.Empty)));
         }
 
-        /// <summary>The saved int, or 0 when there is none (or it is not readable).</summary>
+        // The saved int, or 0 when there is none (or it is not readable).
         public static int GetInt(string key)
         {
             string stored = UnityEngine.PlayerPrefs.GetString(PrefsKey(key));
