@@ -12,14 +12,10 @@ namespace UnityEngine
         RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
-        public TouchPhase phase;
     }
 
     public static class Input
@@ -47,7 +43,7 @@ namespace UnityEngine
             mouseDelta = pressed ? delta : Vector2.zero;
             touches.Clear();
             bool phone = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
-            if (pressed && phone) touches.Add(new Touch { position = mousePosition, deltaPosition = delta, phase = TouchPhase.Moved });
+            if (pressed && phone) touches.Add(new Touch { position = mousePosition, deltaPosition = delta });
         }
 
         public static void Scroll(float amount) { scroll = amount; }

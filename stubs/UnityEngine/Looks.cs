@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float farClipPlane = 1000f;
-        public float nearClipPlane = 0.3f;
 
         public static Camera main { get { var go = GameObject.FindGameObjectWithTag("MainCamera"); return go == null ? null : go.GetComponent<Camera>(); } }
 
@@ -87,9 +86,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        [System.NonSerialized] int emitted;
-        public int particleCount { get { return emitted; } }
-        public void Emit(int count) { emitted += count; }
+        public void Emit(int count) { }
     }
 
     public class Animator : Behaviour
