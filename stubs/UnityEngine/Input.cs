@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Vector2 position;
         public Vector2 deltaPosition;
     }
 
@@ -43,7 +42,7 @@ namespace UnityEngine
             mouseDelta = pressed ? delta : Vector2.zero;
             touches.Clear();
             bool phone = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
-            if (pressed && phone) touches.Add(new Touch { position = mousePosition, deltaPosition = delta });
+            if (pressed && phone) touches.Add(new Touch { deltaPosition = delta });
         }
 
         public static void Scroll(float amount) { scroll = amount; }
