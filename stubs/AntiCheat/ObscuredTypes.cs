@@ -46,29 +46,18 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override int GetHashCode() { return Value.GetHashCode(); }
     }
 
-    // A bool kept XOR-masked with its own random key.
+    // A bool kept masked as an ObscuredInt.
     [Serializable]
-    public struct ObscuredBool : IEquatable<ObscuredBool>
+    public struct ObscuredBool
     {
-        private readonly int key;
-        private readonly int masked;
+        private readonly ObscuredInt masked;
 
-        private ObscuredBool(bool value)
-        {
-            key = ObscuredKeys.NewIntKey();
-            masked = (value ? 1 : 0) ^ key;
-        }
-
-        private bool Value { get { return (masked ^ key) != 0; } }
+        private ObscuredBool(bool value) { masked = value ? 1 : 0; }
 
         public static implicit operator ObscuredBool(bool value) { return new ObscuredBool(value); }
-        public static implicit operator bool(ObscuredBool value) { return value.Value; }
+        public static implicit operator bool(ObscuredBool value) { return value.masked != 0; }
 
-        public override string ToString() { return Value.ToString(); }
-
-        public bool Equals(ObscuredBool other) { return Value == other.Value; }
-        public override bool Equals(object obj) { return obj is ObscuredBool other && Equals(other); }
-        public override int GetHashCode() { return Value.GetHashCode(); }
+        public override string ToString() { return ((bool)this).ToString(); }
     }
 
     // A string kept with every char XOR-masked with its own random key.
