@@ -51,13 +51,13 @@ public class GarageMenuTests
         Assert.Contains("Bank: 0 CR", shown);
         Assert.Equal(1, PlayerPrefs.GetInt("Silvia(Clone)"));
         Assert.Equal(1, PlayerPrefs.GetInt("FirstCar"));
-        Assert.Equal(1, PlayerPrefs.GetInt("MyCar"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Car"));
         Assert.True(Named("MainMenu").activeSelf);
 
         Play.Run("Menu.GoCarShop", "Menu.PrevButton", "Menu.SelectCar");
-        Assert.Equal(0, PlayerPrefs.GetInt("MyCar"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Car"));
         Play.Run("Menu.GoCarShop", "Menu.NextButton", "Menu.SelectCar");
-        Assert.Equal(1, PlayerPrefs.GetInt("MyCar"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Car"));
         Assert.Equal(0, PlayerPrefs.GetInt("Cash"));
         Assert.True(Named("MainMenu").activeSelf);
     }
@@ -120,8 +120,10 @@ public class GarageMenuTests
     public void GoCityLoadsCity1()
     {
         Play.Start("garage");
-        var shown = Play.Run("Menu.GoCity");
-        Assert.True(Application.loadedLevelName == "City1" || shown.Contains("Scene 'City1'"));
+        PlayerPrefs.SetInt("Cash", 50000);
+        Play.Run("Menu.GoCarShop", "Menu.NextButton", "Menu.SelectCar", "Menu.GoCity", "wait 5");
+        Assert.Equal("City1", Application.loadedLevelName);
+        Assert.Equal("Silvia(Clone)", GameObject.FindGameObjectWithTag("Player").name);
     }
 
     [Fact]

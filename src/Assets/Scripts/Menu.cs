@@ -51,7 +51,7 @@ public class Menu : MonoBehaviour {
 
 		bank.text = PlayerPrefs.GetInt ("Cash").ToString () + " CR";
 
-		SpawnCar (PlayerPrefs.GetInt ("MyCar"));
+		SpawnCar (PlayerPrefs.GetInt ("Car"));
 	}
 
 
@@ -138,7 +138,7 @@ public class Menu : MonoBehaviour {
 
 
 	public void GoCarShop(){
-		button_index = PlayerPrefs.GetInt ("MyCar");
+		button_index = PlayerPrefs.GetInt ("Car");
 		menumode = false;
 		carsmode = true;
 	}
@@ -236,13 +236,13 @@ public class Menu : MonoBehaviour {
 
 					PlayerPrefs.SetInt ("Cash", PlayerPrefs.GetInt ("Cash") - car.GetComponent<Car> ().Price);
 					PlayerPrefs.SetInt (car.name, 1);
-					PlayerPrefs.SetInt ("MyCar", button_index);
+					PlayerPrefs.SetInt ("Car", button_index);
 					Back ();
 				}
 			} else {
 				//escolher o carro, pois ele já foi comprado
 
-				PlayerPrefs.SetInt ("MyCar", button_index);
+				PlayerPrefs.SetInt ("Car", button_index);
 				Back ();
 			}
 
