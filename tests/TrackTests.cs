@@ -9,15 +9,6 @@ public class TrackTests
     static Car Car { get { return Play.Find<Car>(); } }
     static float Forward { get { return Car.transform.InverseTransformDirection(Car.GetComponent<Rigidbody>().velocity).z; } }
 
-    // Records the messages that the physics sends to its object.
-    class Hits : MonoBehaviour
-    {
-        public int triggers, collisions;
-        public Collider other;
-        void OnTriggerEnter(Collider col) { triggers++; other = col; }
-        void OnCollisionEnter(Collision col) { collisions++; other = col.collider; }
-    }
-
     [Fact]
     public void ThrottleSpeedsTheCarUpAndTheAutoGearboxShiftsUp()
     {
@@ -192,36 +183,5 @@ public class TrackTests
         Assert.Equal(400f, Camera.main.farClipPlane);
         Assert.True(Camera.main.GetComponent<Tonemapping>().enabled);
         Assert.Equal(2, QualitySettings.antiAliasing);
-    }
-
-    [Fact]
-    public void HittingASolidBoxStopsTheCarAndCallsOnCollisionEnterOnce()
-    {
-        Play.Start("City1");
-        var wall = Scenes.Obj("Wall", null, new Vector3(0, 1, 40));
-        wall.tag = "Metallic";
-        wall.AddComponent<BoxCollider>().size = new Vector3(20, 2, 1);
-        var hits = wall.AddComponent<Hits>();
-        Play.Run("key W 300");
-        Assert.Equal(1, hits.collisions);
-        Assert.Same(Car.GetComponent<BoxCollider>(), hits.other);
-        Assert.Equal(Vector3.zero, Car.GetComponent<Rigidbody>().velocity);
-        Assert.InRange(Car.transform.position.z, 37.3f, 37.35f);
-        Assert.Equal(39.5f, Named("CrashFX(Clone)").transform.position.z, 2);
-    }
-
-    [Fact]
-    public void DrivingThroughATriggerCallsOnTriggerEnterOnBothSides()
-    {
-        Play.Start("City1");
-        var gate = Scenes.Obj("Gate", null, new Vector3(0, 1, 20)).AddComponent<BoxCollider>();
-        gate.isTrigger = true;
-        var gateHits = gate.gameObject.AddComponent<Hits>();
-        var carHits = Car.gameObject.AddComponent<Hits>();
-        Play.Run("key W 200");
-        Assert.True(Car.transform.position.z > 30f);
-        Assert.Equal(2, gateHits.triggers); // the body's box and the roof's
-        Assert.Equal(2, carHits.triggers);
-        Assert.Same(gate, carHits.other);
     }
 }

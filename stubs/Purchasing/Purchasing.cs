@@ -74,7 +74,6 @@ namespace UnityEngine.Purchasing
 
         internal ProductCollection(Product[] products) { this.products = products; }
 
-        public Product[] all { get { return (Product[])products.Clone(); } }
         public Product WithID(string id)
         {
             foreach (Product p in products)
