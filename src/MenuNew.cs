@@ -784,7 +784,7 @@ public class MenuNew : MonoBehaviour {
 
     public void InstallPart(){
         if(CurrentPartName != "Car" && CurrentPartName != "Paint"){
-            if (PlayerPrefs.GetInt(car.name + CurrentPartName + CurrentIndex) != 1)
+            if (CurrentIndex > 0 && PlayerPrefs.GetInt(car.name + CurrentPartName + CurrentIndex) != 1)
             {
                     if (PlayerPrefs.GetInt("Cash") >= price){
                         PlayerPrefs.SetInt(car.name + CurrentPartName, CurrentIndex);
@@ -863,7 +863,7 @@ public class MenuNew : MonoBehaviour {
     {
         if (CurrentPartName != "Car")
         {
-            if (PlayerPrefs.GetInt(car.name + CurrentPartName + CurrentIndex) != 1)
+            if (CurrentIndex > 0 && PlayerPrefs.GetInt(car.name + CurrentPartName + CurrentIndex) != 1)
             {
                 if (ObscuredPrefs.GetInt("Gold") >= price_gold)
                 {

@@ -112,7 +112,8 @@ public class DriftTests
         var sound = Named("CrashFX(Clone)").GetComponent<AudioSource>();
         Assert.True(sound.isPlaying && sound.clip.name.StartsWith("Crash"));
         var dented = Car.body_mesh.mesh.vertices;
-        Assert.NotEqual(body, dented);
+        Assert.NotEqual(body.Take(4), dented.Take(4));
+        Assert.Equal(body.Skip(4), dented.Skip(4)); // the rear, far from the hit, keeps its shape
         Play.Run("wait 148");
         Assert.True(sound != null);
         Play.Run("wait 2");
@@ -179,5 +180,12 @@ public class DriftTests
         Assert.True(line.position_history[n - 1].z > 10f && line.steering_history[n - 1] == 1f);
         Assert.True(line.position_history.Skip(n).All(p => p == Vector3.zero));
         Assert.Same(positions, ghost.position_history);
+
+        // Whichever of its rims the ghost is given, it wears one.
+        UnityEngine.Random.InitState(3);
+        Application.LoadLevel("City1");
+        Play.Run("wait 5");
+        var rims = Named("Ghost").transform.Find("FL/Wheel/WHEEL/Rims");
+        Assert.Single(Enumerable.Range(0, rims.childCount - 1), i => rims.GetChild(i).gameObject.activeSelf);
     }
 }

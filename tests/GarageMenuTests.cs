@@ -96,7 +96,9 @@ public class GarageMenuTests
     public void EachOfThe127ColourButtonsSavesItsBodyColourAndBackUpdatesTheBank()
     {
         Play.Start("garage");
-        Play.Run("Menu.SelectCar", "Menu.GoPaint");
+        Play.Run("Menu.SelectCar", "Menu.GoCarShop", "Menu.NextButton");
+        Assert.Contains("CarName: HACHI", Play.Run("Menu.Back", "show"));
+        Play.Run("Menu.GoPaint");
         Assert.True(Named("PaintMenu").activeSelf);
         var colors = Named("colors").transform;
         Assert.Equal(127, colors.childCount);

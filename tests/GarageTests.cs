@@ -62,6 +62,15 @@ public class GarageTests
         Play.Start(newGame: false);
         Assert.True(Named("FrontBumpers1").activeSelf);
         Assert.True(Named("Rims").transform.GetChild(1).gameObject.activeSelf);
+
+        // Putting the stock part back is free, with cash or gold.
+        Rich();
+        int cash = PlayerPrefs.GetInt("Cash");
+        Play.Run("MenuNew.SelectPart 4", "MenuNew.InstallPart", "MenuNew.SelectPart 3", "MenuNew.InstallPartGOLD");
+        Assert.Equal(cash, PlayerPrefs.GetInt("Cash"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Hachi(Clone)FrontBumper"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Hachi(Clone)Wheel"));
+        Assert.False(Playing("Click_Error"));
     }
 
     static int ObscuredPrefsGold() { return CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("Gold"); }

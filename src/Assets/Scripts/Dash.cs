@@ -82,7 +82,7 @@ public class Dash : MonoBehaviour
 
         if (totaltime_sec > 9)
         {
-            totaltime_text.text = ((float)totaltime_min).ToString("F0") + ":" + ((float)totaltime_sec).ToString("F0") + ":" + ((float)(10 + totaltime_milisec * 50)).ToString("F0");
+            totaltime_text.text = ((float)totaltime_min).ToString("00") + ":" + ((float)totaltime_sec).ToString("F0") + ":" + ((float)(10 + totaltime_milisec * 50)).ToString("F0");
         }
 
         else

@@ -260,6 +260,7 @@ public class Menu : MonoBehaviour {
 			carsmode = false;
 			target_menu = main_menu;
 			button_index = 0;
+			SpawnCar (PlayerPrefs.GetInt ("Car"));
 
 		}
 
@@ -297,7 +298,7 @@ public class Menu : MonoBehaviour {
 				for (int i = 0; i < target_menu.transform.childCount; i++) {
 
 					if (i == button_index) {
-						target_menu.transform.GetChild (i).GetComponent<UnityEngine.UI.Text> ().fontSize = (int)Mathf.Lerp (target_menu.transform.GetChild (i).GetComponent<UnityEngine.UI.Text> ().fontSize, 37, .1f);
+						target_menu.transform.GetChild (i).GetComponent<UnityEngine.UI.Text> ().fontSize = Mathf.CeilToInt (Mathf.Lerp (target_menu.transform.GetChild (i).GetComponent<UnityEngine.UI.Text> ().fontSize, 37, .1f));
 						target_menu.transform.GetChild (i).GetComponent<UnityEngine.UI.Text> ().color = new Color (1, 1, 1, 1);
 						target_menu.transform.GetChild (i).GetComponent<UnityEngine.UI.Button> ().enabled = true;
 					} else {

@@ -606,7 +606,7 @@ public class Car : MonoBehaviour
                         SetSideSkirts(Random.Range(0, SideSkirts.childCount));
                         SetWing(Random.Range(0, Wings.childCount));
                         SetExhaust(Random.Range(0, Exhaust.childCount));
-                        SetRim(Random.Range(0, rim_asset.transform.childCount));
+                        SetRim(Random.Range(0, rim_asset.transform.childCount - 1));
                     }
                     else
                 {
@@ -1344,12 +1344,12 @@ public class Car : MonoBehaviour
  
     [PunRPC]
     void SendCarInfo(Vector3 body_color, Vector3 rims_color, 
-        float drop, int rims, int exhaust, int misc)
+        float drop, int rims, int exhaust, int misc, Vector3 body_gloss)
     {
         SetRim(rims);
         SetDrop(drop);
         SetBodyColor(new Color(body_color.x, body_color.y, body_color.z),
-            new Color(body_color.x, body_color.y, body_color.z));
+            new Color(body_gloss.x, body_gloss.y, body_gloss.z));
         SetRimsColor(new Color(rims_color.x, rims_color.y, rims_color.z));
         SetAPart("Misc", misc);
         SetAPart("Exhaust", exhaust);
@@ -1382,7 +1382,10 @@ public class Car : MonoBehaviour
                 PlayerPrefs.GetFloat(this.gameObject.name + "BodyColorB")),
                 new Vector3(PlayerPrefs.GetFloat(this.gameObject.name + "RimsColorR"), 
                 PlayerPrefs.GetFloat(this.gameObject.name + "RimsColorG"), 
-                PlayerPrefs.GetFloat(this.gameObject.name + "RimsColorB")), curent_drop, current_rims, current_exhaust, current_misc);
+                PlayerPrefs.GetFloat(this.gameObject.name + "RimsColorB")), curent_drop, current_rims, current_exhaust, current_misc,
+                new Vector3(PlayerPrefs.GetFloat(this.gameObject.name + "BodyColorGlossR"),
+                PlayerPrefs.GetFloat(this.gameObject.name + "BodyColorGlossG"),
+                PlayerPrefs.GetFloat(this.gameObject.name + "BodyColorGlossB")));
 
             netview.RPC("SendPlayerInfo", player, PlayerPrefs.GetString("PlayerName"));
         }
@@ -1665,7 +1668,7 @@ public class Car : MonoBehaviour
                     Vector3[] vertices = body_mesh.mesh.vertices;
                     for (int i = 0; i < vertices.Length; i++)
                     {
-                        Vector3 v = transform.position + mesh_offset;
+                        Vector3 v = body_mesh.transform.TransformPoint(vertices[i]) + mesh_offset;
                         if (Vector3.Distance(v, col.contacts[0].point) < 2f * Speed / 40f)
                         {
                             Debug.DrawLine(v - Vector3.up * 0.01f, v, Color.green, 2f);

@@ -77,12 +77,12 @@ public class DriftScore : MonoBehaviour
             {
                 Achievement.ShowNow("10 sec DRIFT");
             }
-            if (combo == 40)
+            if (combo == 40 && drift_timer > 0)
             {
                 Achievement.ShowNow("UNREAL DRIFT");
             }
 
-            if (combo == 100)
+            if (combo == 100 && drift_timer > 0)
             {
                 Achievement.ShowNow("x100 COMBO DRIFT");
             }
