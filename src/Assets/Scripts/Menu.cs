@@ -259,8 +259,10 @@ public class Menu : MonoBehaviour {
 			menumode = true;
 			carsmode = false;
 			target_menu = main_menu;
+			if (button_index != PlayerPrefs.GetInt ("Car")) {
+				SpawnCar (PlayerPrefs.GetInt ("Car"));
+			}
 			button_index = 0;
-			SpawnCar (PlayerPrefs.GetInt ("Car"));
 
 		}
 
