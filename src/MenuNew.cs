@@ -291,7 +291,7 @@ public class MenuNew : MonoBehaviour {
         if(car != null){
             Destroy(car.gameObject);
         }
-        car = ((GameObject)Instantiate(cars[id],Spawn.transform.position,Spawn.transform.rotation)).GetComponent<Car>();
+        car = Instantiate(cars[id],Spawn.transform.position,Spawn.transform.rotation).GetComponent<Car>();
         car.Driveble = false;
         camber_slider.value = PlayerPrefs.GetFloat(car.name+"Camber");
         drop_slider.value = PlayerPrefs.GetFloat(car.name+"Drop");
@@ -943,7 +943,7 @@ public class MenuNew : MonoBehaviour {
             if (CurrentPartName == "Car")
             {
                 price = car.Price;
-                price_gold = (int)car.Price_Gold;
+                price_gold = car.Price_Gold;
                 if (CurrentIndex > 0)
                 {
                     if (PlayerPrefs.GetInt(car.name) != 1)

@@ -31,7 +31,7 @@ public class Dash : MonoBehaviour
 
     void FixedUpdate()
     {
-        speed.text = ((float)(car.Speed*1.4f)).ToString("F0");
+        speed.text = (car.Speed*1.4f).ToString("F0");
         power_band.sizeDelta = new Vector2(power_band.sizeDelta.x, Mathf.Lerp(power_band.sizeDelta.y, 2 + car.ThrottleValue * 29, 0.15f));
 
         rpm = Mathf.Lerp(rpm, car.RevEngineSound.pitch, 0.15f);
@@ -82,18 +82,18 @@ public class Dash : MonoBehaviour
 
         if (totaltime_sec > 9)
         {
-            totaltime_text.text = ((float)totaltime_min).ToString("00") + ":" + ((float)totaltime_sec).ToString("F0") + ":" + ((float)(10 + totaltime_milisec * 50)).ToString("F0");
+            totaltime_text.text = totaltime_min.ToString("00") + ":" + totaltime_sec.ToString("F0") + ":" + (10 + totaltime_milisec * 50).ToString("F0");
         }
 
         else
         {
             if (totaltime_min > 9)
             {
-                totaltime_text.text = ((float)totaltime_min).ToString("F0") + ":0" + ((float)totaltime_sec).ToString("F0") + ":" + ((float)(10 + totaltime_milisec * 50)).ToString("F0");
+                totaltime_text.text = totaltime_min.ToString("F0") + ":0" + totaltime_sec.ToString("F0") + ":" + (10 + totaltime_milisec * 50).ToString("F0");
             }
             else
             {
-                totaltime_text.text = "0" + ((float)totaltime_min).ToString("F0") + ":0" + ((float)totaltime_sec).ToString("F0") + ":" + ((float)(10 + totaltime_milisec * 50)).ToString("F0");
+                totaltime_text.text = "0" + totaltime_min.ToString("F0") + ":0" + totaltime_sec.ToString("F0") + ":" + (10 + totaltime_milisec * 50).ToString("F0");
             }
         }
     }

@@ -117,7 +117,7 @@ public class DriftScore : MonoBehaviour
 
             drift_timer += 0.02f;
 
-            temp_score += (int)(6 * (Mathf.Abs((float)car.drift_angle) / 90)) * combo;
+            temp_score += (int)(6 * (Mathf.Abs(car.drift_angle) / 90)) * combo;
             if (combo_timer < 6)
             {
                 combo_timer += 0.02f;

@@ -62,7 +62,7 @@ public class Menu : MonoBehaviour {
 			Destroy (car);
 		}
 
-		car = Instantiate (cars [c], spawn.position, spawn.rotation) as GameObject;
+		car = Instantiate (cars [c], spawn.position, spawn.rotation);
 		car.GetComponent<Car> ().Driveble = false;		
 		car_name.text = car.name.Substring (0, car.name.Length - 7).ToUpper ();
 
@@ -171,7 +171,7 @@ public class Menu : MonoBehaviour {
 
 		for (int i = 0; i < colors.Length; i++) {
 
-			GameObject color = Instantiate (model, model.transform.position, model.transform.rotation) as GameObject;
+			GameObject color = Instantiate (model, model.transform.position, model.transform.rotation);
 			color.transform.SetParent (model.transform.parent);
 			color.GetComponent<UnityEngine.UI.Image> ().color = new Color (colors [i].r / 1.6f, colors [i].g / 1.6f, colors [i].b / 1.6f, 1);
 

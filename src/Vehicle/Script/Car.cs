@@ -207,7 +207,7 @@ public class Car : MonoBehaviour
 
         Destroy(FLWheel.Find("WHEEL/Rims").gameObject);
         Destroy(FLWheel.Find("WHEEL/front1").gameObject);
-        GameObject fl_rims = Instantiate(rim_asset, FLWheel.Find("WHEEL").position, FLWheel.Find("WHEEL").rotation) as GameObject;
+        GameObject fl_rims = Instantiate(rim_asset, FLWheel.Find("WHEEL").position, FLWheel.Find("WHEEL").rotation);
         fl_rims.transform.parent = FLWheel.Find("WHEEL");
         fl_rims.transform.localPosition = Vector3.zero;
         fl_rims.transform.localRotation = Quaternion.identity;
@@ -223,7 +223,7 @@ public class Car : MonoBehaviour
 
         Destroy(FRWheel.Find("WHEEL/Rims").gameObject);
         Destroy(FRWheel.Find("WHEEL/front1").gameObject);
-        GameObject fr_rims = Instantiate(rim_asset, FRWheel.Find("WHEEL").position, FRWheel.Find("WHEEL").rotation) as GameObject;
+        GameObject fr_rims = Instantiate(rim_asset, FRWheel.Find("WHEEL").position, FRWheel.Find("WHEEL").rotation);
         fr_rims.transform.parent = FRWheel.Find("WHEEL");
         fr_rims.transform.localPosition = Vector3.zero;
         fr_rims.transform.localRotation = Quaternion.identity;
@@ -236,7 +236,7 @@ public class Car : MonoBehaviour
 
         Destroy(RLWheel.Find("WHEEL/Rims").gameObject);
         Destroy(RLWheel.Find("WHEEL/front1").gameObject);
-        GameObject rl_rims = Instantiate(rim_asset, RLWheel.Find("WHEEL").position, RLWheel.Find("WHEEL").rotation) as GameObject;
+        GameObject rl_rims = Instantiate(rim_asset, RLWheel.Find("WHEEL").position, RLWheel.Find("WHEEL").rotation);
         rl_rims.transform.parent = RLWheel.Find("WHEEL");
         rl_rims.transform.localPosition = Vector3.zero;
         rl_rims.transform.localRotation = Quaternion.identity;
@@ -249,7 +249,7 @@ public class Car : MonoBehaviour
 
         Destroy(RRWheel.Find("WHEEL/Rims").gameObject);
         Destroy(RRWheel.Find("WHEEL/front1").gameObject);
-        GameObject rr_rims = Instantiate(rim_asset, RRWheel.Find("WHEEL").position, RRWheel.Find("WHEEL").rotation) as GameObject;
+        GameObject rr_rims = Instantiate(rim_asset, RRWheel.Find("WHEEL").position, RRWheel.Find("WHEEL").rotation);
         rr_rims.transform.parent = RRWheel.Find("WHEEL");
         rr_rims.transform.localPosition = Vector3.zero;
         rr_rims.transform.localRotation = Quaternion.identity;
@@ -300,21 +300,21 @@ public class Car : MonoBehaviour
             score_manager = FindObjectOfType<DriftScore>();
         }
 
-        GameObject fl_smoke = Instantiate(smoke, FL.transform.position, Quaternion.identity) as GameObject;
+        GameObject fl_smoke = Instantiate(smoke, FL.transform.position, Quaternion.identity);
         fl_smoke.transform.parent = FL.transform;
         fl_smoke.name = "smoke";
         fl_smoke.SetActive(false);
 
-        GameObject fr_smoke = Instantiate(smoke, FR.transform.position, Quaternion.identity) as GameObject;
+        GameObject fr_smoke = Instantiate(smoke, FR.transform.position, Quaternion.identity);
         fr_smoke.transform.parent = FR.transform;
         fr_smoke.name = "smoke";
         fr_smoke.SetActive(false);
 
-        GameObject rl_smoke = Instantiate(smoke, RL.transform.position, Quaternion.identity) as GameObject;
+        GameObject rl_smoke = Instantiate(smoke, RL.transform.position, Quaternion.identity);
         rl_smoke.transform.parent = RL.transform;
         rl_smoke.name = "smoke";
 
-        GameObject rr_smoke = Instantiate(smoke, RR.transform.position, Quaternion.identity) as GameObject;
+        GameObject rr_smoke = Instantiate(smoke, RR.transform.position, Quaternion.identity);
         rr_smoke.transform.parent = RR.transform;
         rr_smoke.name = "smoke";
     }
@@ -664,7 +664,7 @@ public class Car : MonoBehaviour
     [PunRPC]
     void SendPlayerInfo(string name)
     {
-        GameObject placard = Instantiate(player_info, transform.position, transform.rotation) as GameObject;
+        GameObject placard = Instantiate(player_info, transform.position, transform.rotation);
         placard.transform.parent = transform;
         placard.transform.Find("name").GetComponent<TextMesh>().text = name;
     }
