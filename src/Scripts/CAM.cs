@@ -26,7 +26,7 @@ public class CAM : MonoBehaviour  {
         }
        if (car != null)
        {
-        Vector3 wantedPosi;
+        Vector3 wantedPosition;
         var wantedRotationAngle = rotationVector.y;
         var wantedHeight = car.position.y + height;
 
@@ -41,14 +41,14 @@ public class CAM : MonoBehaviour  {
 
         // Set the position of the camera on the x-z plane to:
         // distance meters behind the target
-        wantedPosi = car.position;
-        wantedPosi -= currentRotation * Vector3.forward * distance;
+        wantedPosition = car.position;
+        wantedPosition -= currentRotation * Vector3.forward * distance;
 
         // Set the height of the camera
-        wantedPosi.y = currentHeight;
+        wantedPosition.y = currentHeight;
 
         // Look at the target
-        transform.position = wantedPosi;
+        transform.position = wantedPosition;
         transform.LookAt(car);
         rotationVector.y = car.eulerAngles.y;
 

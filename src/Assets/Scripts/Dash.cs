@@ -52,12 +52,12 @@ public class Dash : MonoBehaviour
 
         max_boost = car.turbo_bar;
 
-        float max_turbol = car.TurboSound.volume*3;
+        float turbo_level = car.TurboSound.volume*3;
 
-        if (max_turbol > 1)
-        { max_turbol = 1; }
+        if (turbo_level > 1)
+        { turbo_level = 1; }
 
-        boost_bar.localEulerAngles = new Vector3(0, 0, Mathf.Lerp(boost_bar.localEulerAngles.z, 270 - Mathf.Clamp(max_turbol / (1 + car.turbo_bar / 3), 0, car.turbo_bar / 2) * 270  - 90 * car.ThrottleValue, 0.3f));
+        boost_bar.localEulerAngles = new Vector3(0, 0, Mathf.Lerp(boost_bar.localEulerAngles.z, 270 - Mathf.Clamp(turbo_level / (1 + car.turbo_bar / 3), 0, car.turbo_bar / 2) * 270  - 90 * car.ThrottleValue, 0.3f));
 
         if (Started)
         {

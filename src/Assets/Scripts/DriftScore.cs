@@ -27,7 +27,7 @@ public class DriftScore : MonoBehaviour
     Vector2 bonus_start_pos;
     
     
-    private float bonus_a = 0;
+    private float bonus_alpha = 0;
 
     void Start()
     {
@@ -41,19 +41,19 @@ public class DriftScore : MonoBehaviour
     void SetBonus(string info)
     {
         bonus_text.text = info;
-        bonus_a = 2;
+        bonus_alpha = 2;
     }
 
     void FixedUpdate()
     {
         circle0.Rotate(0, 0, 3);
         circle1.Rotate(0, 0, -2);
-        if (bonus_a > 0)
+        if (bonus_alpha > 0)
         {
-            bonus_a -= 0.015f;
+            bonus_alpha -= 0.015f;
         }
 
-        bonus_text.color = new Color(bonus_text.color.r, bonus_text.color.g, bonus_text.color.b, bonus_a);
+        bonus_text.color = new Color(bonus_text.color.r, bonus_text.color.g, bonus_text.color.b, bonus_alpha);
         bonus_text.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(bonus_text.GetComponent<RectTransform>().anchoredPosition, bonus_start_pos, 0.1f);
 
         car_angle.localEulerAngles = new Vector3(0, 0, 90 + car.drift_angle);

@@ -6,22 +6,22 @@ public class achievements : MonoBehaviour
     public CanvasGroup panel;
     public Text achievement_text;
 
-    private float show_a = 0;
+    private float show_alpha = 0;
 
     public void ShowNow(string name)
     {
         achievement_text.text = name;
-        show_a = 2;
+        show_alpha = 2;
     }
 
     void FixedUpdate()
     {
-        if (show_a > 0)
+        if (show_alpha > 0)
         {
-            show_a -= 0.015f;
+            show_alpha -= 0.015f;
         }
 
-        panel.alpha = show_a;
-        panel.gameObject.SetActive(show_a > 0);
+        panel.alpha = show_alpha;
+        panel.gameObject.SetActive(show_alpha > 0);
     }
 }

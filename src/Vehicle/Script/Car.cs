@@ -159,7 +159,7 @@ public class Car : MonoBehaviour
     #region // Customization Variables //
     public MeshRenderer[] body_paints, rims_paints;
     WheelHit hitR, hitL;
-    float curent_drop;
+    float current_drop;
     int current_rims;
     int current_exhaust;
     int current_misc;
@@ -447,7 +447,7 @@ public class Car : MonoBehaviour
 
     public void SetDrop(float v)
     {
-        curent_drop = v;
+        current_drop = v;
         FL.suspensionDistance = 0.21f + v; FR.suspensionDistance = 0.21f + v;
         RL.suspensionDistance = 0.21f + v; RR.suspensionDistance = 0.21f + v;
     }
@@ -733,11 +733,11 @@ public class Car : MonoBehaviour
                         rotation_history[frame] = transform.rotation;
                         throttle_history[frame] = ThrottleValue;
                         steering_history[frame] = SteerValue;
-                        Recorded_Drift fuck = FindObjectOfType<Recorded_Drift>();
-                        fuck.position_history = position_history;
-                        fuck.rotation_history = rotation_history;
-                        fuck.throttle_history = throttle_history;
-                        fuck.steering_history = steering_history;
+                        Recorded_Drift recorded = FindObjectOfType<Recorded_Drift>();
+                        recorded.position_history = position_history;
+                        recorded.rotation_history = rotation_history;
+                        recorded.throttle_history = throttle_history;
+                        recorded.steering_history = steering_history;
                         frame++;
                         delay_timer = 0f;
                     }
@@ -1382,7 +1382,7 @@ public class Car : MonoBehaviour
                 PlayerPrefs.GetFloat(this.gameObject.name + "BodyColorB")),
                 new Vector3(PlayerPrefs.GetFloat(this.gameObject.name + "RimsColorR"), 
                 PlayerPrefs.GetFloat(this.gameObject.name + "RimsColorG"), 
-                PlayerPrefs.GetFloat(this.gameObject.name + "RimsColorB")), curent_drop, current_rims, current_exhaust, current_misc,
+                PlayerPrefs.GetFloat(this.gameObject.name + "RimsColorB")), current_drop, current_rims, current_exhaust, current_misc,
                 new Vector3(PlayerPrefs.GetFloat(this.gameObject.name + "BodyColorGlossR"),
                 PlayerPrefs.GetFloat(this.gameObject.name + "BodyColorGlossG"),
                 PlayerPrefs.GetFloat(this.gameObject.name + "BodyColorGlossB")));
