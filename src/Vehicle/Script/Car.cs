@@ -1086,7 +1086,7 @@ public class Car : MonoBehaviour
 
             if (ebrake_kick > 0f)
             {
-                ebrake_kick -= 0.04f; ;
+                ebrake_kick -= 0.04f;
             }
 
             if(EBrakeValue == 0f)
